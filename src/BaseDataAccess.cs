@@ -529,7 +529,7 @@ namespace PELDERIX.POST.Utility
             
         }
 
-        protected virtual void WriteSQLLog(DbCommand cmd, DbParameterCollection paras, string LogDesc)
+        protected virtual void WriteSQLLog(DbCommand cmd, DbParameterCollection paras, string LogDesc = "")
         {
 
         }
