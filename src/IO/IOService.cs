@@ -342,9 +342,9 @@ namespace PELDERIX.POST.Utility.IO
         {
             ErrorMsg = "";
             DirectoryInfo DI = new DirectoryInfo(SourceFolder);
-            // MergeFileName is a search pattern; files come back in the order the file system
-            // gives, not sorted by part number.
-            FileInfo[] FI = DI.GetFiles(MergeFileName);
+            // MergeFileName is a search pattern; the parts are merged in part-number order, which
+            // is a shorter name first, then by name (data.bin.2 before data.bin.10).
+            FileInfo[] FI = DI.GetFiles(MergeFileName).OrderBy(r => r.Name.Length).ThenBy(r => r.Name, StringComparer.Ordinal).ToArray();
             string[] mergeFile = FI.Select(r => r.FullName).ToArray();
             return MergeFile(mergeFile, SaveNewName, IsDeleteSoruceFile, out ErrorMsg);
         }

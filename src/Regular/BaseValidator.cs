@@ -509,9 +509,9 @@ namespace PELDERIX.POST.Utility.Regular
             if (currCrl != null) SetControl(currCrl, title);
             else
             {
-                // A missing control is recorded under crlId, but later checks use the cleared
-                // current control from before, so they are skipped rather than run on stale
-                // values.
+                // A missing control is recorded under crlId and the current control is cleared,
+                // so later checks are skipped rather than run on stale values.
+                ResetControl();
                 AddErrMsg(string.Format("找不到{0}控制項", title), crlId);
             }
             return (T)(object)this;

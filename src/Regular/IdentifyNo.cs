@@ -46,6 +46,7 @@ namespace PELDERIX.POST.Utility.Regular
             string A1;
             int count = 0;
             Match idMatch;
+            ID = ID.ToUpper();
             if ((idMatch = Regex.Match(ID, @"^[a-zA-Z]{1}[a-dA-D]{1}(?<num>\d{8})$")).Success)
             {
                 A1 = (Mvalue.IndexOf(ID[0]) + 10).ToString();  //取國籍字碼ID
@@ -79,6 +80,7 @@ namespace PELDERIX.POST.Utility.Regular
             string A1;
             int count = 0;
             Match idMatch;
+            ID = ID.ToUpper();
             if ((idMatch = Regex.Match(ID, @"^[a-zA-Z]{1}[a-dA-D]{1}(?<num>\d{8})$")).Success)
             {
                 A1 = (Mvalue.IndexOf(ID[0]) + 10).ToString();  //取國籍字碼ID
