@@ -30,7 +30,7 @@ namespace PELDERIX.POST.Utility.IO
             bool result = true;
             ErrorMsg = string.Empty;
             //將FileName方向取BasePath,不處理UNC路徑
-            if (FolderPath.Contains(".")==true)
+            if (Path.GetFileName(FolderPath).Contains(".")==true)
                 FolderPath = new FileInfo(FolderPath).DirectoryName;
 
             if (!Directory.Exists(FolderPath))

@@ -30,12 +30,15 @@ namespace PELDERIX.POST.Utility.Tests
             Assert.False(IOService.CheckDirectory(dir, false, out err));
             Assert.True(IOService.CheckDirectory(dir, true, out err));
             Assert.True(Directory.Exists(dir));
+            string dotted = Path.Combine(dir, "john.doe", "new");
+            Assert.True(IOService.CheckDirectory(dotted, true, out err));
+            Assert.True(Directory.Exists(dotted));
         }
 
         [Fact]
         public void TextFilesAreWrittenReadAndNotOverwrittenUnlessAllowed()
         {
-            string path = WriteFile(Path.Combine("sub", "a.txt"), "line1\nline2");
+            string path = WriteFile(Path.Combine("john.doe", "sub", "a.txt"), "line1\nline2");
             Assert.False(IOService.CreateTxtFile(path, Encoding.UTF8, false, new StringBuilder("other"), out err));
             Assert.Equal("檔案已存在,但不支援複寫", err);
 
