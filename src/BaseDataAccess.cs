@@ -53,9 +53,10 @@ namespace PELDERIX.POST.Utility
 
             if (Conn != null) Conn.ConnectionString = ResetConn;
             if (LogConn != null) LogConn.ConnectionString = ResetConn;
-            // Resetting the connection string also clears the rollback flag, so IsRollBack reads
+            // Resetting the connection string also clears the rollback flags, so IsRollBack reads
             // false afterwards.
             _IsRollBack = false;
+            _IsLogRollBack = false;
         }
         
         /// <summary>
@@ -129,7 +130,7 @@ namespace PELDERIX.POST.Utility
                     this._strProviderName = "System.Data.Odbc";
                     break;
                 case DbProvider.Oracle:
-                    this._strProviderName = "System.Data.Oracle";
+                    this._strProviderName = "System.Data.OracleClient";
                     break;
             }
 
@@ -466,12 +467,14 @@ namespace PELDERIX.POST.Utility
                 Cmd.CommandType = tempCommandType;
 
             }
-            catch (DbException)
+            catch (DbException sqlex)
             {
-                // A database error is not logged or rethrown here; only RunError runs and -1 is
-                // returned.
-                if (Cmd.Connection.State == ConnectionState.Open) Cmd.Connection.Close();
+                // A database error runs RunError, is logged and follows the throw rule; otherwise
+                // -1 is returned.
+                if (Cmd.Transaction == null && Cmd.Connection.State == ConnectionState.Open) Cmd.Connection.Close();
                 RunError();
+                WriteLog(sqlex);
+                if (_IsThrowEx) throw sqlex;
             }
             catch (Exception ex)
             {

@@ -140,9 +140,9 @@ namespace PELDERIX.POST.Utility
             }
             catch (DbException sqlex)
             {
-                // On a database error the connection is closed even inside a transaction, before
-                // the throw rule is applied.
-                if (Cmd.Connection.State == ConnectionState.Open) Cmd.Connection.Close();
+                // On a database error the connection is closed, unless a transaction owns it,
+                // before the throw rule is applied.
+                if (Cmd.Transaction == null && Cmd.Connection.State == ConnectionState.Open) Cmd.Connection.Close();
                 WriteLog(sqlex);
                 if (_IsThrowEx)
                 {
@@ -191,7 +191,7 @@ namespace PELDERIX.POST.Utility
             }
             catch (DbException sqlex)
             {
-                if (Cmd.Connection.State == ConnectionState.Open) Cmd.Connection.Close();
+                if (Cmd.Transaction == null && Cmd.Connection.State == ConnectionState.Open) Cmd.Connection.Close();
                 WriteLog(sqlex);
                 if (_IsThrowEx)
                 {
@@ -291,7 +291,6 @@ namespace PELDERIX.POST.Utility
             try
             {
                 bulkCopy.WriteToServer(srcDT);
-                bulkCopy.Close();
                 isSuccess = true;
             }
             catch (DbException SQLEx)
@@ -300,6 +299,10 @@ namespace PELDERIX.POST.Utility
                 this.WriteLog(SQLEx);
                 // Either the per-call flag or the instance flag makes a failure rethrow.
                 if (IsThrowError || this._IsThrowEx) throw SQLEx;
+            }
+            finally
+            {
+                bulkCopy.Close();
             }
 
             return isSuccess;

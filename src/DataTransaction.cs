@@ -87,26 +87,30 @@ namespace PELDERIX.POST.Utility
             catch (Exception ex)
             {
                 DBilog.Error("init DataAccess Error", ex);
+                throw;
             }
         }
 
         /// <summary>
         /// Commits the work before the log, then closes both connections; the next command reopens
-        /// them and starts a fresh transaction.
+        /// them and starts a fresh transaction. A connection that is closed, after a rollback or
+        /// before any command, holds no transaction and is skipped.
         /// </summary>
         public override void Commit()
         {
-            Tra.Commit();
-            if (_IsWriteSQLLog)
+            if (Cmd.Connection.State == System.Data.ConnectionState.Open)
+                Tra.Commit();
+            if (_IsWriteSQLLog && LogCmd.Connection.State == System.Data.ConnectionState.Open)
                 LogTra.Commit();
             if (Cmd.Connection.State == System.Data.ConnectionState.Open)
                 Cmd.Connection.Close();
             if (_IsWriteSQLLog && LogCmd.Connection.State == System.Data.ConnectionState.Open)
                 LogCmd.Connection.Close();
 
-            // Clearing the flag re-enables the Exec methods, which return early while a rollback
+            // Clearing the flags re-enables the Exec methods, which return early while a rollback
             // is recorded.
             _IsRollBack = false;
+            _IsLogRollBack = false;
         }
 
         public override void RollBack()
@@ -212,12 +216,14 @@ namespace PELDERIX.POST.Utility
 
 
         /// <summary>
-        /// Returns 1 when the query yields at least one row, otherwise 0; the rows themselves are
-        /// not read.
+        /// Returns 1 when the query yields at least one row, otherwise 0, and -1 after a rollback;
+        /// the rows themselves are not read.
         /// </summary>
         public override int IsExist(string SQL, IDataParameter[] Paras = null)
         {
             int Nrow = 0;
+            if (_IsRollBack)
+                return -1;
             try
             {
                 OpenConnection(this.Conn, ref Tra, ref Cmd);
@@ -426,6 +432,10 @@ namespace PELDERIX.POST.Utility
                 WriteLog(DBex);
                 // Rethrows when either the per-call flag or the instance flag asks for it.
                 if (IsThrowError || _IsThrowEx) throw DBex;
+            }
+            finally
+            {
+                sqlbc.Close();
             }
 
             return result;

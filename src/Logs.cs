@@ -45,7 +45,7 @@ namespace PELDERIX.POST.Utility
                 else if (ConfigurationManager.AppSettings["CommonFile"] != null)
                 {
                     // The CommonFile path is opened as a mapped config; if that file has no
-                    // log4netFile key, Settings returns null and reading Value throws.
+                    // log4netFile key, no file is configured here.
                     string strConfigFile = ConfigurationManager.AppSettings["CommonFile"].ToString();
 
                     var configMap = new ExeConfigurationFileMap();
@@ -53,7 +53,7 @@ namespace PELDERIX.POST.Utility
                     Configuration configuration = ConfigurationManager.OpenMappedExeConfiguration(configMap, ConfigurationUserLevel.None);
 
                     // https://stackoverflow.com/questions/28533916/get-apps-setting-within-class-library
-                    log4netFile = configuration.AppSettings.Settings["log4netFile"].Value;
+                    log4netFile = configuration.AppSettings.Settings["log4netFile"]?.Value;
                 }
                 else
                 {

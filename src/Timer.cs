@@ -54,7 +54,7 @@ namespace PELDERIX.POST.Utility
         /// <summary>
         /// 是否有工作執行中
         /// </summary>
-        private Boolean IsRun = false;
+        private int IsRun = 0;
         #endregion
 
         #region Public Constructor
@@ -109,9 +109,8 @@ namespace PELDERIX.POST.Utility
         {
             if (ChKRun())
             {
-                if (!IsRun)
+                if (System.Threading.Interlocked.CompareExchange(ref IsRun, 1, 0) == 0)
                 {
-                    IsRun = true;
                     try
                     {
                         this.ProcessData();
@@ -120,7 +119,7 @@ namespace PELDERIX.POST.Utility
                     {
                         Log.Error("處理資料發生錯誤", e);
                     }
-                    IsRun = false;
+                    IsRun = 0;
                 }
             }
         }

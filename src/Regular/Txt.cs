@@ -74,7 +74,7 @@ namespace PELDERIX.POST.Utility.Regular
                 return double.TryParse(str, out num);
             }
             else if (decLen > 0)
-                return Regex.IsMatch(str, @"^\d{1," + intLen.ToString() + @"}(\.\d{1," + decLen.ToString() + @"})?$");
+                return Regex.IsMatch(str, @"^\d{1," + (intLen > 0 ? intLen.ToString() : "") + @"}(\.\d{1," + decLen.ToString() + @"})?$");
             else
                 return Regex.IsMatch(str, @"^\d{1," + intLen.ToString() + @"}$");
         }

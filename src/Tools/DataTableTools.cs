@@ -93,8 +93,8 @@ namespace PELDERIX.POST.Utility.Tools
 
             foreach (PropertyInfo property in properties)
             {
-                // 若屬性值不存在,則跳過
-                if (!row.Table.Columns.Contains(property.Name))
+                // 若屬性值不存在或屬性唯讀,則跳過
+                if (!row.Table.Columns.Contains(property.Name) || !property.CanWrite)
                     continue;
 
                 object columnValue = row[property.Name];
@@ -142,10 +142,12 @@ namespace PELDERIX.POST.Utility.Tools
                     if (decimal.TryParse(columnValue.ToString(), out pDec))
                         property.SetValue(pReturnValue, pDec, null);
                 }
-                else if (property.PropertyType == typeof(System.Enum))
+                else if ((Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType).IsEnum)
                     continue;
-                else
+                else if (property.PropertyType == typeof(string))
                     property.SetValue(pReturnValue, columnValue.ToString(), null);
+                else
+                    property.SetValue(pReturnValue, Convert.ChangeType(columnValue, Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType), null);
             }
 
             return pReturnValue;

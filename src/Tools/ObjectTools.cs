@@ -20,7 +20,7 @@ namespace PELDERIX.POST.Utility.Tools
 
             foreach (PropertyInfo prop in source.GetType().GetProperties())
             {
-                List<PropertyInfo> targetProp = targetType.GetProperties().Where(r => r.Name.ToUpper() == prop.Name.ToUpper()).ToList();
+                List<PropertyInfo> targetProp = targetType.GetProperties().Where(r => r.Name.ToUpper() == prop.Name.ToUpper() && r.CanWrite && (Nullable.GetUnderlyingType(r.PropertyType) ?? r.PropertyType).IsAssignableFrom(Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType)).ToList();
 
                 if (targetProp != null && targetProp.Count() > 0)
                     targetProp[0].SetValue(target, prop.GetValue(source, null), null);
@@ -40,11 +40,11 @@ namespace PELDERIX.POST.Utility.Tools
             String XmlString2 = String.Empty;
 
 
-            XmlTools.Serialize<T>(obj1, System.Text.Encoding.Default, out XmlString1);
-            XmlTools.Serialize<T>(obj2, System.Text.Encoding.Default, out XmlString2);
+            bool IsSerialize1 = XmlTools.Serialize<T>(obj1, System.Text.Encoding.Default, out XmlString1);
+            bool IsSerialize2 = XmlTools.Serialize<T>(obj2, System.Text.Encoding.Default, out XmlString2);
 
 
-            return XmlString1.Equals(XmlString2);
+            return IsSerialize1 && IsSerialize2 && XmlString1.Equals(XmlString2);
         }
         /// <summary>
         /// 移除物件的屬性中所有字串值的前後空白
@@ -58,7 +58,7 @@ namespace PELDERIX.POST.Utility.Tools
 
             foreach (PropertyInfo item in obj.GetType().GetProperties())
             {
-                if (item.PropertyType == typeof(string))
+                if (item.PropertyType == typeof(string) && item.CanWrite)
                 {
                     val = item.GetValue(obj, null);
                     item.SetValue(obj, val != null ? Convert.ToString(val).Trim() : val);

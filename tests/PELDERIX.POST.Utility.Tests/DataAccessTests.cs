@@ -53,6 +53,15 @@ namespace PELDERIX.POST.Utility.Tests
             Assert.Equal(-1, da.ExecSQLNonQuery("INSERT INTO NO_SUCH_TABLE VALUES (1)"));
             Assert.Contains("NO_SUCH_TABLE", da.Err);
             Assert.ThrowsAny<DbException>(() => new DataAccess(true, true).ExecSQLNonQuery("INSERT INTO NO_SUCH_TABLE VALUES (1)"));
+
+            da.Command.Connection.Open();
+            da.Command.Transaction = da.Command.Connection.BeginTransaction();
+            Assert.Equal(1, da.ExecSQLNonQuery("INSERT INTO DA_T (ID) VALUES (3)"));
+            Assert.Equal(-1, da.ExecSQLNonQuery("INSERT INTO NO_SUCH_TABLE VALUES (1)"));
+            da.Command.Transaction.Commit();
+            Assert.Equal(3, Count("DA_T"));
+
+            Assert.Equal("OracleConnection", new DataAccess(DbProvider.Oracle, "Data Source=orcl", false).Command.Connection.GetType().Name);
         }
 
         [Fact]
@@ -72,11 +81,16 @@ namespace PELDERIX.POST.Utility.Tests
             Assert.Equal(-1, failing.ExecSQLNonQuery("INSERT INTO TR_T (ID) VALUES (4)"));
             Assert.Null(failing.ExecSQLScalar("SELECT COUNT(*) FROM TR_T"));
             Assert.Equal(2, Count("TR_T"));
+            failing.Commit();
+            Assert.False(failing.IsRollBack);
+            Assert.Equal(1, failing.ExecSQLNonQuery("INSERT INTO TR_T (ID) VALUES (5)"));
+            failing.Commit();
+            Assert.Equal(3, Count("TR_T"));
 
             var undone = new DataTransaction();
             undone.ExecSQLNonQuery("DELETE FROM TR_T");
             undone.RollBack();
-            Assert.Equal(2, Count("TR_T"));
+            Assert.Equal(3, Count("TR_T"));
         }
 
         [Fact]

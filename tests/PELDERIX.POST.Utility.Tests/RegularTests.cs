@@ -79,6 +79,8 @@ namespace PELDERIX.POST.Utility.Tests
             Assert.True(Txt.IsDecimal("12.34", 2, 2));
             Assert.False(Txt.IsDecimal("12.345", 2, 2));
             Assert.False(Txt.IsDecimal("1.2", 2));
+            Assert.True(Txt.IsDecimal("12345.67", 0, 2));
+            Assert.False(Txt.IsDecimal("1.234", 0, 2));
 
             Assert.Equal(1, Txt.IsAmount("100.25", 3, 2));
             Assert.Equal(-1, Txt.IsAmount("1000", 3, 2));

@@ -17,6 +17,17 @@ namespace PELDERIX.POST.Utility.Tests
         public DateTime Birth { get; set; }
     }
 
+    public class Badge
+    {
+        public string UserName { get; set; }
+        public string Age { get; set; }
+        public bool Active { get { return false; } }
+        public string Title { get { return "Ms"; } }
+        public long Points { get; set; }
+        public double? Rate { get; set; }
+        public Code Kind { get; set; }
+    }
+
     public enum Code
     {
         [CodeValue("1"), CodeDesc("One")]
@@ -53,6 +64,18 @@ namespace PELDERIX.POST.Utility.Tests
             Assert.Null(dt.Rows[1].FieldOrDefault<string>("USER_NAME"));
             Assert.Null(dt.Rows[1].FieldOrDefault<string>("AGE"));
             Assert.Equal(1, dt.Rows[0].FieldOrDefault<int>("ACTIVE"));
+
+            var scores = new DataTable();
+            scores.Columns.Add("POINTS", typeof(long));
+            scores.Columns.Add("RATE", typeof(string));
+            scores.Columns.Add("KIND", typeof(int));
+            scores.Columns.Add("TITLE", typeof(string));
+            scores.Rows.Add(7L, "1.5", 1, "Mr");
+            Badge badge = scores.Rows[0].ToObject<Badge>();
+            Assert.Equal(7L, badge.Points);
+            Assert.Equal(1.5, badge.Rate);
+            Assert.Equal(default(Code), badge.Kind);
+            Assert.Equal("Ms", badge.Title);
         }
 
         [Fact]
@@ -75,6 +98,13 @@ namespace PELDERIX.POST.Utility.Tests
             b.Age = 31;
             Assert.False(ObjectTools.EqualsObject(a, b));
             Assert.Equal("Amy", ObjectTools.TrimPropertiesValue(a).UserName);
+
+            var badge = new Badge();
+            ObjectTools.CloneProperties(b, badge);
+            Assert.Equal(" Amy ", badge.UserName);
+            Assert.Null(badge.Age);
+            Assert.Equal("Amy", ObjectTools.TrimPropertiesValue(badge).UserName);
+            Assert.False(ObjectTools.EqualsObject(new Dictionary<string, int> { { "a", 1 } }, new Dictionary<string, int> { { "b", 2 } }));
         }
 
         [Fact]
