@@ -142,12 +142,12 @@ namespace PELDERIX.POST.Utility.Tools
                     if (decimal.TryParse(columnValue.ToString(), out pDec))
                         property.SetValue(pReturnValue, pDec, null);
                 }
-                else if ((Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType).IsEnum)
+                else if (ListTools.HandleNullable(property.PropertyType).IsEnum)
                     continue;
                 else if (property.PropertyType == typeof(string))
                     property.SetValue(pReturnValue, columnValue.ToString(), null);
                 else
-                    property.SetValue(pReturnValue, Convert.ChangeType(columnValue, Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType), null);
+                    property.SetValue(pReturnValue, Convert.ChangeType(columnValue, ListTools.HandleNullable(property.PropertyType)), null);
             }
 
             return pReturnValue;

@@ -53,7 +53,7 @@ namespace PELDERIX.POST.Utility.Tools
         /// </summary>
         /// <param name="type">型別</param>
         /// <returns>實際型別</returns>
-        private static Type HandleNullable(Type type)
+        internal static Type HandleNullable(Type type)
         {
             return Nullable.GetUnderlyingType(type) ?? type;
         }

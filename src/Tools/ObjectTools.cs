@@ -20,7 +20,7 @@ namespace PELDERIX.POST.Utility.Tools
 
             foreach (PropertyInfo prop in source.GetType().GetProperties())
             {
-                List<PropertyInfo> targetProp = targetType.GetProperties().Where(r => r.Name.ToUpper() == prop.Name.ToUpper() && r.CanWrite && (Nullable.GetUnderlyingType(r.PropertyType) ?? r.PropertyType).IsAssignableFrom(Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType)).ToList();
+                List<PropertyInfo> targetProp = targetType.GetProperties().Where(r => r.Name.ToUpper() == prop.Name.ToUpper() && r.CanWrite && ListTools.HandleNullable(r.PropertyType).IsAssignableFrom(ListTools.HandleNullable(prop.PropertyType))).ToList();
 
                 if (targetProp != null && targetProp.Count() > 0)
                     targetProp[0].SetValue(target, prop.GetValue(source, null), null);
