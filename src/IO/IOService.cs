@@ -209,8 +209,9 @@ namespace PELDERIX.POST.Utility.IO
             else
             {
                 // Creates the missing folder before writing; a failure there returns its message
-                // without writing.
-                if (CheckDirectory(fi.DirectoryName, true, out ErrorMsg))
+                // without writing. The trailing separator keeps a dotted folder name from being
+                // read as a file name.
+                if (CheckDirectory(fi.DirectoryName + Path.DirectorySeparatorChar, true, out ErrorMsg))
                 {
                     try
                     {
@@ -647,7 +648,7 @@ namespace PELDERIX.POST.Utility.IO
                             if (!IsAutoCreateFolder)
                                 ErrorMsg = "目的路徑不存在";
                             else
-                                CheckDirectory(tofi.DirectoryName, true, out ErrorMsg);
+                                CheckDirectory(tofi.DirectoryName + Path.DirectorySeparatorChar, true, out ErrorMsg);
 
                         }
 

@@ -38,7 +38,7 @@ namespace PELDERIX.POST.Utility.Tests
         [Fact]
         public void TextFilesAreWrittenReadAndNotOverwrittenUnlessAllowed()
         {
-            string path = WriteFile(Path.Combine("john.doe", "sub", "a.txt"), "line1\nline2");
+            string path = WriteFile(Path.Combine("john.doe", "v1.2", "a.txt"), "line1\nline2");
             Assert.False(IOService.CreateTxtFile(path, Encoding.UTF8, false, new StringBuilder("other"), out err));
             Assert.Equal("檔案已存在,但不支援複寫", err);
 
@@ -52,7 +52,7 @@ namespace PELDERIX.POST.Utility.Tests
         public void FilesAreCopiedMovedRenamedAndDeleted()
         {
             string src = WriteFile("a.txt", "A");
-            string copy = Path.Combine(dir, "new", "b.txt");
+            string copy = Path.Combine(dir, "r.1", "b.txt");
             Assert.True(IOService.CopyFile(src, copy, false, out err), err);
             Assert.False(IOService.CopyFile(src, copy, false, out err));
             Assert.True(IOService.CopyFileToFolder(src, Path.Combine(dir, "folder"), false, out err), err);
