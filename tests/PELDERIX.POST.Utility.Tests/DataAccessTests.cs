@@ -36,7 +36,7 @@ namespace PELDERIX.POST.Utility.Tests
             Assert.Equal("A", dt.Rows[0]["NAME"]);
             Assert.Equal(DBNull.Value, dt.Rows[0]["NOTE"]);
             Assert.Equal("", dt.Rows[1]["NOTE"]);
-            Assert.Equal(2, Convert.ToInt32(da.ExecSQLScalar("SELECT COUNT(*) FROM DA_T")));
+            Assert.Equal(2, Count("DA_T"));
             Assert.Equal(1, da.IsExist("SELECT 1 FROM DA_T WHERE NAME = ?", new IDataParameter[] { da.AddPara("NAME", "B") }));
             Assert.Equal(0, da.IsExist("SELECT 1 FROM DA_T WHERE NAME = ?", new IDataParameter[] { da.AddPara("NAME", "C") }));
 
