@@ -410,8 +410,7 @@ namespace PELDERIX.POST.Utility.IO
                         {
                             FileInfo fi = new FileInfo(SourceFile[i]);
 
-                            byte[] bytes = new byte[0];
-                            bytes = FileToByteArray(fi.FullName);
+                            byte[] bytes = FileToByteArray(fi.FullName);
 
                             fs.Write(bytes, 0, bytes.Length);
 
@@ -558,7 +557,7 @@ namespace PELDERIX.POST.Utility.IO
                         if (fs.Length > outBytes)
                         {
                             //檔案比預計拆分大，才需要拆分檔案
-                            int times = (int)Math.Ceiling((double)fs.Length / (double)outBytes);
+                            int times = (int)Math.Ceiling((double)fs.Length / outBytes);
                             byte[] buffer;
                             for (int i = 0; i < times; i++)
                             {

@@ -110,7 +110,7 @@ namespace PELDERIX.POST.Utility.Regular
             {
                 for (int i = 0; i < Nvalue.Length; i++)
                 {
-                    int inputidnum = int.Parse(ID.Substring(i, 1)) * int.Parse(Nvalue[i].ToString());
+                    int inputidnum = int.Parse(ID.Substring(i, 1)) * int.Parse(Nvalue[i]);
                     count = count + (inputidnum / 10) + (inputidnum % 10);
                     // When the 7th digit is 7, the product 7×4 = 28 gives 2+8 = 10 as its digit
                     // sum; this keeps 10 so the total can be recounted with only 1.

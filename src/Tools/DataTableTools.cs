@@ -168,7 +168,6 @@ namespace PELDERIX.POST.Utility.Tools
 
             // Get a list of all of the properties in the class that we are going to try and fill.
             IList<PropertyInfo> properties = (typeof(T).GetProperties()).ToList();
-            List<T> pObjList = new List<T>();
 
             pReturnValue = CreateItemFromRow<T>(row, properties, ConvertColumnName);
 

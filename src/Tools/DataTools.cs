@@ -83,8 +83,7 @@ namespace PELDERIX.POST.Utility.Tools
                         zs.Write(Source, 0, Source.Length);
                         zs.Close();
                     }
-                    byte[] bData = ms.ToArray();
-                    CompressData = bData;
+                    CompressData = ms.ToArray();
                     ms.Close();
                     flag = true;
                 }
