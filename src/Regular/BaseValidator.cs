@@ -551,7 +551,7 @@ namespace PELDERIX.POST.Utility.Regular
             return (_currObjNumber.Equals("1") ? OccControl1 : OccControl2);
         }
         /// <summary>
-        /// /// 檢查目前的控制項是否已經在錯誤清單或者值為空，有一個符合則不驗證可繼續驗證其他的控制項
+        /// 檢查目前的控制項是否已經在錯誤清單或者值為空，有一個符合則不驗證可繼續驗證其他的控制項
         /// </summary>
         protected bool ChkInErrLstOrValueIsEmpty()
         {
